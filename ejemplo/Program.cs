@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 
 var yo = Partida.Cargar();
-foreach (var paso in args.Length > 0 ? args : new[] { "F6", "2", "F5", "6", "F9", "F10", "1" })
+foreach (var paso in args.Length > 0 ? args : new[] { "F6", "2", "F5", "1", "1", "1", "3", "F9", "F10", "1" })
 {
     if (float.TryParse(paso, NumberStyles.Float, CultureInfo.InvariantCulture, out var segundos))
         Motor.Ejecutar(segundos);

@@ -41,7 +41,7 @@ namespace UnityEngine
         public void EnableKeyword(string keyword) => palabras.Add(keyword);
 
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Color color => GetColor("_Color");
     }
 
     public class MaterialPropertyBlock
@@ -78,7 +78,7 @@ namespace UnityEngine
 
     public class AudioClip : Object { }
 
-    public enum AudioRolloffMode { Logarithmic, Linear }
+    public enum AudioRolloffMode { Linear }
 
     public class AudioSource : Behaviour
     {
@@ -90,8 +90,8 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip) => ultimoSonido = clip;
     }
 
-    public enum LightType { Spot, Directional, Point }
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightType { Point }
+    public enum LightShadows { None }
 
     public class Light : Behaviour
     {
@@ -125,7 +125,7 @@ namespace UnityEngine
         public bool isKinematic, useGravity = true;
     }
 
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum QueryTriggerInteraction { Ignore }
 
     public struct RaycastHit
     {

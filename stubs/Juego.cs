@@ -72,6 +72,7 @@ public class EnemyAI : NetworkBehaviour
     public Vector3 destination;
     private float esperaIA;
 
+    /// Lo que el juego prepara al empezar ya lo deja puesto quien crea el enemigo.
     public virtual void Start() { }
 
     /// En el dueño, y mientras vive, piensa cada AIIntervalTime segundos.

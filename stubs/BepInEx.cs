@@ -44,10 +44,10 @@ namespace BepInEx.Logging
 {
     public class ManualLogSource
     {
-        public string SourceName { get; }
-        public ManualLogSource(string sourceName) { SourceName = sourceName; }
+        private readonly string fuente;
+        public ManualLogSource(string sourceName) { fuente = sourceName; }
 
-        private void Log(string nivel, object data) => Console.WriteLine($"[{nivel,-7}:{SourceName,10}] {data}");
+        private void Log(string nivel, object data) => Console.WriteLine($"[{nivel,-7}:{fuente,10}] {data}");
         public void LogInfo(object data) => Log("Info", data);
         public void LogWarning(object data) => Log("Warning", data);
         public void LogDebug(object data) => Log("Debug", data);
@@ -96,8 +96,8 @@ namespace BepInEx.Configuration
         private readonly ConfigFile archivo;
         private readonly string seccion, clave;
         private readonly ConfigDescription descripcion;
+        private readonly T porDefecto;
         private T valor;
-        public T DefaultValue { get; }
 
         internal ConfigEntry(ConfigFile archivo, string seccion, string clave, T defaultValue, ConfigDescription descripcion)
         {
@@ -105,7 +105,7 @@ namespace BepInEx.Configuration
             this.seccion = seccion;
             this.clave = clave;
             this.descripcion = descripcion;
-            DefaultValue = defaultValue;
+            porDefecto = defaultValue;
         }
 
         /// Al cambiarlo se ajusta a sus valores aceptables y se guarda en el archivo.
@@ -114,7 +114,7 @@ namespace BepInEx.Configuration
             get => valor;
             set
             {
-                valor = descripcion.AcceptableValues == null ? value : (T)descripcion.AcceptableValues.Clamp(value, DefaultValue);
+                valor = descripcion.AcceptableValues == null ? value : (T)descripcion.AcceptableValues.Clamp(value, porDefecto);
                 archivo.Guardar(seccion, clave, Convert.ToString(valor, CultureInfo.InvariantCulture), descripcion.Description);
             }
         }

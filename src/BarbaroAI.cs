@@ -54,6 +54,7 @@ public class BarbaroAI : EnemyAI
     /// -1 never equals enemyHP, so the scan text is written on the first frame.
     /// </summary>
     private int vidaMostrada = -1;
+    private bool muertoMostrado;
     private float atacandoHasta;
     private float inicioEstado;
     private int golpesDados;
@@ -141,9 +142,11 @@ public class BarbaroAI : EnemyAI
             colisionGolpes.enabled = !isEnemyDead;
 
         // Vida al escanear.
-        if (nodoEscaner != null && Plugin.Cfg.MostrarVida.Value && vidaMostrada != enemyHP)
+        if (nodoEscaner != null && Plugin.Cfg.MostrarVida.Value
+            && (vidaMostrada != enemyHP || muertoMostrado != isEnemyDead))
         {
             vidaMostrada = enemyHP;
+            muertoMostrado = isEnemyDead;
             nodoEscaner.subText = isEnemyDead ? "Muerto" : $"Vida: {Mathf.Max(0, enemyHP)}/{vidaMax}";
         }
         if (creatureAnimator != null && agent != null)
@@ -503,7 +506,7 @@ public class BarbaroAI : EnemyAI
         // units per second away from the barbarian.
         if (local == null || (int)local.playerClientId != jugadorId || local.isPlayerDead) return;
         Vector3 empuje = (local.transform.position - transform.position).normalized * 5f;
-        local.DamagePlayer(Plugin.Cfg.DanioAJugador.Value, true, true, CauseOfDeath.Drowning,
+        local.DamagePlayer(Plugin.Cfg.DanioAJugador.Value, true, true, CauseOfDeath.Bludgeoning,
             deathAnimation: 0, fallDamage: false, force: empuje);
     }
 

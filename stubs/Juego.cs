@@ -7,7 +7,7 @@ using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.AI;
 
-public enum CauseOfDeath { Drowning }
+public enum CauseOfDeath { Bludgeoning }
 
 public class EnemyBehaviourState
 {
@@ -228,7 +228,7 @@ namespace GameNetcodeStuff
         // Sin inlining, para que los parches de Harmony se apliquen en cada llamada.
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DamagePlayer(int damageNumber, bool hasDamageSFX = true, bool callRPC = true,
-            CauseOfDeath causeOfDeath = CauseOfDeath.Drowning, int deathAnimation = 0, bool fallDamage = false, Vector3 force = default)
+            CauseOfDeath causeOfDeath = CauseOfDeath.Bludgeoning, int deathAnimation = 0, bool fallDamage = false, Vector3 force = default)
         {
             health -= damageNumber;
             externalForceAutoFade += force;

@@ -44,7 +44,7 @@ public class BarbaroAI : EnemyAI
     public bool EsAmigable => amigable.Value;
     public string EstadoTexto => ((Estado)currentBehaviourStateIndex).ToString();
 
-    private const string PARAM_SPEED = "Corriendo";
+    private const string PARAM_RUNNING = "Corriendo";
     private const string PARAM_DEAD = "Muerto";
     private const string PARAM_ATTACK = "Atacar";
 
@@ -150,7 +150,7 @@ public class BarbaroAI : EnemyAI
             nodoEscaner.subText = isEnemyDead ? "Muerto" : $"Vida: {Mathf.Max(0, enemyHP)}/{vidaMax}";
         }
         if (creatureAnimator != null && agent != null)
-            creatureAnimator.SetBool(PARAM_SPEED, !isEnemyDead && agent.velocity.sqrMagnitude > 0.25f);
+            creatureAnimator.SetBool(PARAM_RUNNING, !isEnemyDead && agent.velocity.sqrMagnitude > 0.25f);
 
         // While a swing is in progress the owner turns the barbarian toward its target at up to
         // 540 degrees per second.

@@ -522,7 +522,7 @@ public class BarbaroAI : EnemyAI
     {
         if (gritos == null || gritos.Length == 0 || creatureVoice == null) return;
         // The integer Range excludes its maximum, so every clip index can be picked.
-        creatureVoice.PlayOneShot(gritos[UnityEngine.Random.Range(0, gritos.Length)]);
+        creatureVoice.PlayOneShot(gritos[Random.Range(0, gritos.Length)]);
     }
 
     // ---------------------------------------------------------------- cara
